@@ -118,7 +118,7 @@ namespace WindowsFormsApplication1
                     return;
                 }
                 names.Add(cells[0].Trim());
-                rows.Add(cells.Skip(1).Select(cell => cell.Trim().ToUpperInvariant() == "A" ? 1 : cell.Trim().ToUpperInvariant() == "B" ? 2 : 0).ToArray());
+                rows.Add(cells.Skip(1).Select(cell => Array.IndexOf(new[] { "A", "B" }, cell.Trim().ToUpperInvariant()) + 1).ToArray());
             }
             this.fileName = Path.GetFileName(path);
             this.markerNames = names.ToArray();
