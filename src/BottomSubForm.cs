@@ -100,7 +100,7 @@ namespace WindowsFormsApplication1
             this.btnPreproc.TabIndex = 1;
             this.btnPreproc.Text = "DataLoad";
             this.btnPreproc.UseVisualStyleBackColor = true;
-            this.btnPreproc.Click += new System.EventHandler(this.button_Click);
+            this.btnPreproc.Click += new System.EventHandler(this.btnPreproc_Click);
             // 
             // txtLODThres
             // 
@@ -344,10 +344,9 @@ namespace WindowsFormsApplication1
         }
 
         /// <summary>
-        /// This handler is wired to btnPreproc, whose caption is "DataLoad". It calls DataProcess,
-        /// not DataLoad.
+        /// btnPreproc's caption is "DataLoad", but it calls DataProcess, not DataLoad.
         /// </summary>
-        private void button_Click(object sender, EventArgs e)
+        private void btnPreproc_Click(object sender, EventArgs e)
         {
             this.mainForm.DataProcess();
         }
