@@ -10,13 +10,13 @@ namespace WindowsFormsApplication1
         private TextBox txtDistThres;
         private Button btnPreproc;
         private TextBox txtLODThres;
-        private GroupBox groupBoxSteptOne;
+        private GroupBox groupBoxStepOne;
         private Label lbFileName;
-        private GroupBox groupBoxSteptTwo;
+        private GroupBox groupBoxStepTwo;
         private Button btnDataLoad;
         private GroupBox groupBoxStepThree;
         private Button btnDataGroup;
-        private GroupBox groupBoxSteptFour;
+        private GroupBox groupBoxStepFour;
         private Button btnGroupProcess;
         private Label label2;
         private Label label1;
@@ -31,9 +31,9 @@ namespace WindowsFormsApplication1
         private TextBox txtCollectMaps;
         private Label label5;
         private TextBox txtGroupNum;
-        private GroupBox groupBoxSteptFive;
+        private GroupBox groupBoxStepFive;
         private Button btnMarkerInsert;
-        private GroupBox groupBoxSteptSix;
+        private GroupBox groupBoxStepSix;
         private Button btnManualProcess;
 
         private System.ComponentModel.IContainer components = null;
@@ -56,9 +56,9 @@ namespace WindowsFormsApplication1
             this.txtDistThres = new System.Windows.Forms.TextBox();
             this.btnPreproc = new System.Windows.Forms.Button();
             this.txtLODThres = new System.Windows.Forms.TextBox();
-            this.groupBoxSteptOne = new System.Windows.Forms.GroupBox();
+            this.groupBoxStepOne = new System.Windows.Forms.GroupBox();
             this.lbFileName = new System.Windows.Forms.Label();
-            this.groupBoxSteptTwo = new System.Windows.Forms.GroupBox();
+            this.groupBoxStepTwo = new System.Windows.Forms.GroupBox();
             this.btnDataLoad = new System.Windows.Forms.Button();
             this.groupBoxStepThree = new System.Windows.Forms.GroupBox();
             this.label5 = new System.Windows.Forms.Label();
@@ -66,22 +66,22 @@ namespace WindowsFormsApplication1
             this.label2 = new System.Windows.Forms.Label();
             this.label1 = new System.Windows.Forms.Label();
             this.btnDataGroup = new System.Windows.Forms.Button();
-            this.groupBoxSteptFour = new System.Windows.Forms.GroupBox();
+            this.groupBoxStepFour = new System.Windows.Forms.GroupBox();
             this.label4 = new System.Windows.Forms.Label();
             this.label3 = new System.Windows.Forms.Label();
             this.txtNbRun = new System.Windows.Forms.TextBox();
             this.txtCollectMaps = new System.Windows.Forms.TextBox();
             this.btnGroupProcess = new System.Windows.Forms.Button();
-            this.groupBoxSteptFive = new System.Windows.Forms.GroupBox();
+            this.groupBoxStepFive = new System.Windows.Forms.GroupBox();
             this.btnMarkerInsert = new System.Windows.Forms.Button();
-            this.groupBoxSteptSix = new System.Windows.Forms.GroupBox();
+            this.groupBoxStepSix = new System.Windows.Forms.GroupBox();
             this.btnManualProcess = new System.Windows.Forms.Button();
-            this.groupBoxSteptOne.SuspendLayout();
-            this.groupBoxSteptTwo.SuspendLayout();
+            this.groupBoxStepOne.SuspendLayout();
+            this.groupBoxStepTwo.SuspendLayout();
             this.groupBoxStepThree.SuspendLayout();
-            this.groupBoxSteptFour.SuspendLayout();
-            this.groupBoxSteptFive.SuspendLayout();
-            this.groupBoxSteptSix.SuspendLayout();
+            this.groupBoxStepFour.SuspendLayout();
+            this.groupBoxStepFive.SuspendLayout();
+            this.groupBoxStepSix.SuspendLayout();
             this.SuspendLayout();
             // 
             // txtDistThres
@@ -110,16 +110,16 @@ namespace WindowsFormsApplication1
             this.txtLODThres.TabIndex = 2;
             this.txtLODThres.Text = "10";
             // 
-            // groupBoxSteptOne
+            // groupBoxStepOne
             // 
-            this.groupBoxSteptOne.Controls.Add(this.lbFileName);
-            this.groupBoxSteptOne.Controls.Add(this.btnPreproc);
-            this.groupBoxSteptOne.Location = new System.Drawing.Point(12, 13);
-            this.groupBoxSteptOne.Name = "groupBoxSteptOne";
-            this.groupBoxSteptOne.Size = new System.Drawing.Size(120, 172);
-            this.groupBoxSteptOne.TabIndex = 4;
-            this.groupBoxSteptOne.TabStop = false;
-            this.groupBoxSteptOne.Text = "Stept One";
+            this.groupBoxStepOne.Controls.Add(this.lbFileName);
+            this.groupBoxStepOne.Controls.Add(this.btnPreproc);
+            this.groupBoxStepOne.Location = new System.Drawing.Point(12, 13);
+            this.groupBoxStepOne.Name = "groupBoxStepOne";
+            this.groupBoxStepOne.Size = new System.Drawing.Size(120, 172);
+            this.groupBoxStepOne.TabIndex = 4;
+            this.groupBoxStepOne.TabStop = false;
+            this.groupBoxStepOne.Text = "Stept One";
             // 
             // lbFileName
             // 
@@ -129,16 +129,16 @@ namespace WindowsFormsApplication1
             this.lbFileName.Size = new System.Drawing.Size(0, 12);
             this.lbFileName.TabIndex = 2;
             // 
-            // groupBoxSteptTwo
+            // groupBoxStepTwo
             // 
-            this.groupBoxSteptTwo.Controls.Add(this.btnDataLoad);
-            this.groupBoxSteptTwo.Location = new System.Drawing.Point(1029, 13);
-            this.groupBoxSteptTwo.Name = "groupBoxSteptTwo";
-            this.groupBoxSteptTwo.Size = new System.Drawing.Size(131, 170);
-            this.groupBoxSteptTwo.TabIndex = 5;
-            this.groupBoxSteptTwo.TabStop = false;
-            this.groupBoxSteptTwo.Text = "Step Two";
-            this.groupBoxSteptTwo.Visible = false;
+            this.groupBoxStepTwo.Controls.Add(this.btnDataLoad);
+            this.groupBoxStepTwo.Location = new System.Drawing.Point(1029, 13);
+            this.groupBoxStepTwo.Name = "groupBoxStepTwo";
+            this.groupBoxStepTwo.Size = new System.Drawing.Size(131, 170);
+            this.groupBoxStepTwo.TabIndex = 5;
+            this.groupBoxStepTwo.TabStop = false;
+            this.groupBoxStepTwo.Text = "Step Two";
+            this.groupBoxStepTwo.Visible = false;
             // 
             // btnDataLoad
             // 
@@ -211,19 +211,19 @@ namespace WindowsFormsApplication1
             this.btnDataGroup.UseVisualStyleBackColor = true;
             this.btnDataGroup.Click += new System.EventHandler(this.btnDataGroup_Click);
             // 
-            // groupBoxSteptFour
+            // groupBoxStepFour
             // 
-            this.groupBoxSteptFour.Controls.Add(this.label4);
-            this.groupBoxSteptFour.Controls.Add(this.label3);
-            this.groupBoxSteptFour.Controls.Add(this.txtNbRun);
-            this.groupBoxSteptFour.Controls.Add(this.txtCollectMaps);
-            this.groupBoxSteptFour.Controls.Add(this.btnGroupProcess);
-            this.groupBoxSteptFour.Location = new System.Drawing.Point(383, 13);
-            this.groupBoxSteptFour.Name = "groupBoxSteptFour";
-            this.groupBoxSteptFour.Size = new System.Drawing.Size(221, 171);
-            this.groupBoxSteptFour.TabIndex = 7;
-            this.groupBoxSteptFour.TabStop = false;
-            this.groupBoxSteptFour.Text = "Stept Three";
+            this.groupBoxStepFour.Controls.Add(this.label4);
+            this.groupBoxStepFour.Controls.Add(this.label3);
+            this.groupBoxStepFour.Controls.Add(this.txtNbRun);
+            this.groupBoxStepFour.Controls.Add(this.txtCollectMaps);
+            this.groupBoxStepFour.Controls.Add(this.btnGroupProcess);
+            this.groupBoxStepFour.Location = new System.Drawing.Point(383, 13);
+            this.groupBoxStepFour.Name = "groupBoxStepFour";
+            this.groupBoxStepFour.Size = new System.Drawing.Size(221, 171);
+            this.groupBoxStepFour.TabIndex = 7;
+            this.groupBoxStepFour.TabStop = false;
+            this.groupBoxStepFour.Text = "Stept Three";
             // 
             // label4
             // 
@@ -269,15 +269,15 @@ namespace WindowsFormsApplication1
             this.btnGroupProcess.UseVisualStyleBackColor = true;
             this.btnGroupProcess.Click += new System.EventHandler(this.btnGroupProcess_Click);
             // 
-            // groupBoxSteptFive
+            // groupBoxStepFive
             // 
-            this.groupBoxSteptFive.Controls.Add(this.btnMarkerInsert);
-            this.groupBoxSteptFive.Location = new System.Drawing.Point(629, 13);
-            this.groupBoxSteptFive.Name = "groupBoxSteptFive";
-            this.groupBoxSteptFive.Size = new System.Drawing.Size(175, 171);
-            this.groupBoxSteptFive.TabIndex = 8;
-            this.groupBoxSteptFive.TabStop = false;
-            this.groupBoxSteptFive.Text = "Stept Four";
+            this.groupBoxStepFive.Controls.Add(this.btnMarkerInsert);
+            this.groupBoxStepFive.Location = new System.Drawing.Point(629, 13);
+            this.groupBoxStepFive.Name = "groupBoxStepFive";
+            this.groupBoxStepFive.Size = new System.Drawing.Size(175, 171);
+            this.groupBoxStepFive.TabIndex = 8;
+            this.groupBoxStepFive.TabStop = false;
+            this.groupBoxStepFive.Text = "Stept Four";
             // 
             // btnMarkerInsert
             // 
@@ -289,15 +289,15 @@ namespace WindowsFormsApplication1
             this.btnMarkerInsert.UseVisualStyleBackColor = true;
             this.btnMarkerInsert.Click += new System.EventHandler(this.btnMarkerInsert_Click);
             // 
-            // groupBoxSteptSix
+            // groupBoxStepSix
             // 
-            this.groupBoxSteptSix.Controls.Add(this.btnManualProcess);
-            this.groupBoxSteptSix.Location = new System.Drawing.Point(829, 13);
-            this.groupBoxSteptSix.Name = "groupBoxSteptSix";
-            this.groupBoxSteptSix.Size = new System.Drawing.Size(175, 171);
-            this.groupBoxSteptSix.TabIndex = 9;
-            this.groupBoxSteptSix.TabStop = false;
-            this.groupBoxSteptSix.Text = "Stept Five";
+            this.groupBoxStepSix.Controls.Add(this.btnManualProcess);
+            this.groupBoxStepSix.Location = new System.Drawing.Point(829, 13);
+            this.groupBoxStepSix.Name = "groupBoxStepSix";
+            this.groupBoxStepSix.Size = new System.Drawing.Size(175, 171);
+            this.groupBoxStepSix.TabIndex = 9;
+            this.groupBoxStepSix.TabStop = false;
+            this.groupBoxStepSix.Text = "Stept Five";
             // 
             // btnManualProcess
             // 
@@ -315,26 +315,26 @@ namespace WindowsFormsApplication1
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(1154, 235);
             this.CloseButtonVisible = false;
-            this.Controls.Add(this.groupBoxSteptSix);
-            this.Controls.Add(this.groupBoxSteptFive);
-            this.Controls.Add(this.groupBoxSteptFour);
+            this.Controls.Add(this.groupBoxStepSix);
+            this.Controls.Add(this.groupBoxStepFive);
+            this.Controls.Add(this.groupBoxStepFour);
             this.Controls.Add(this.groupBoxStepThree);
-            this.Controls.Add(this.groupBoxSteptTwo);
-            this.Controls.Add(this.groupBoxSteptOne);
+            this.Controls.Add(this.groupBoxStepTwo);
+            this.Controls.Add(this.groupBoxStepOne);
             this.Font = new System.Drawing.Font("宋体", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
             this.Name = "BottomSubForm";
             this.ShowHint = WeifenLuo.WinFormsUI.Docking.DockState.DockBottom;
             this.TabText = "Genetic Map Creating";
             this.Text = "Genetic Map Creating";
-            this.groupBoxSteptOne.ResumeLayout(false);
-            this.groupBoxSteptOne.PerformLayout();
-            this.groupBoxSteptTwo.ResumeLayout(false);
+            this.groupBoxStepOne.ResumeLayout(false);
+            this.groupBoxStepOne.PerformLayout();
+            this.groupBoxStepTwo.ResumeLayout(false);
             this.groupBoxStepThree.ResumeLayout(false);
             this.groupBoxStepThree.PerformLayout();
-            this.groupBoxSteptFour.ResumeLayout(false);
-            this.groupBoxSteptFour.PerformLayout();
-            this.groupBoxSteptFive.ResumeLayout(false);
-            this.groupBoxSteptSix.ResumeLayout(false);
+            this.groupBoxStepFour.ResumeLayout(false);
+            this.groupBoxStepFour.PerformLayout();
+            this.groupBoxStepFive.ResumeLayout(false);
+            this.groupBoxStepSix.ResumeLayout(false);
             this.ResumeLayout(false);
         }
 
@@ -365,7 +365,7 @@ namespace WindowsFormsApplication1
         /// Moves the panel to a workflow stage from 1 to 6. Each stage enables every step box up to
         /// and including its own and disables the rest, so step 4 enables boxes One to Four and
         /// disables Five and Six. Any other value leaves all boxes unchanged. The captions lag the
-        /// field names: groupBoxStepThree reads "Step Two", groupBoxSteptFour reads "Stept Three",
+        /// field names: groupBoxStepThree reads "Step Two", groupBoxStepFour reads "Stept Three",
         /// and so on.
         /// </summary>
         public void SetStep(int step)
@@ -373,52 +373,52 @@ namespace WindowsFormsApplication1
             switch (step)
             {
                 case 1:
-                    this.groupBoxSteptSix.Enabled = false;
-                    this.groupBoxSteptFive.Enabled = false;
-                    this.groupBoxSteptFour.Enabled = false;
+                    this.groupBoxStepSix.Enabled = false;
+                    this.groupBoxStepFive.Enabled = false;
+                    this.groupBoxStepFour.Enabled = false;
                     this.groupBoxStepThree.Enabled = false;
-                    this.groupBoxSteptOne.Enabled = true;
-                    this.groupBoxSteptTwo.Enabled = false;
+                    this.groupBoxStepOne.Enabled = true;
+                    this.groupBoxStepTwo.Enabled = false;
                     break;
                 case 2:
-                    this.groupBoxSteptSix.Enabled = false;
-                    this.groupBoxSteptFive.Enabled = false;
-                    this.groupBoxSteptFour.Enabled = false;
+                    this.groupBoxStepSix.Enabled = false;
+                    this.groupBoxStepFive.Enabled = false;
+                    this.groupBoxStepFour.Enabled = false;
                     this.groupBoxStepThree.Enabled = false;
-                    this.groupBoxSteptOne.Enabled = true;
-                    this.groupBoxSteptTwo.Enabled = true;
+                    this.groupBoxStepOne.Enabled = true;
+                    this.groupBoxStepTwo.Enabled = true;
                     break;
                 case 3:
-                    this.groupBoxSteptSix.Enabled = false;
-                    this.groupBoxSteptFive.Enabled = false;
-                    this.groupBoxSteptFour.Enabled = false;
+                    this.groupBoxStepSix.Enabled = false;
+                    this.groupBoxStepFive.Enabled = false;
+                    this.groupBoxStepFour.Enabled = false;
                     this.groupBoxStepThree.Enabled = true;
-                    this.groupBoxSteptOne.Enabled = true;
-                    this.groupBoxSteptTwo.Enabled = true;
+                    this.groupBoxStepOne.Enabled = true;
+                    this.groupBoxStepTwo.Enabled = true;
                     break;
                 case 4:
-                    this.groupBoxSteptSix.Enabled = false;
-                    this.groupBoxSteptFive.Enabled = false;
-                    this.groupBoxSteptFour.Enabled = true;
+                    this.groupBoxStepSix.Enabled = false;
+                    this.groupBoxStepFive.Enabled = false;
+                    this.groupBoxStepFour.Enabled = true;
                     this.groupBoxStepThree.Enabled = true;
-                    this.groupBoxSteptOne.Enabled = true;
-                    this.groupBoxSteptTwo.Enabled = true;
+                    this.groupBoxStepOne.Enabled = true;
+                    this.groupBoxStepTwo.Enabled = true;
                     break;
                 case 5:
-                    this.groupBoxSteptSix.Enabled = false;
-                    this.groupBoxSteptFive.Enabled = true;
-                    this.groupBoxSteptFour.Enabled = true;
+                    this.groupBoxStepSix.Enabled = false;
+                    this.groupBoxStepFive.Enabled = true;
+                    this.groupBoxStepFour.Enabled = true;
                     this.groupBoxStepThree.Enabled = true;
-                    this.groupBoxSteptOne.Enabled = true;
-                    this.groupBoxSteptTwo.Enabled = true;
+                    this.groupBoxStepOne.Enabled = true;
+                    this.groupBoxStepTwo.Enabled = true;
                     break;
                 case 6:
-                    this.groupBoxSteptSix.Enabled = true;
-                    this.groupBoxSteptFive.Enabled = true;
-                    this.groupBoxSteptFour.Enabled = true;
+                    this.groupBoxStepSix.Enabled = true;
+                    this.groupBoxStepFive.Enabled = true;
+                    this.groupBoxStepFour.Enabled = true;
                     this.groupBoxStepThree.Enabled = true;
-                    this.groupBoxSteptOne.Enabled = true;
-                    this.groupBoxSteptTwo.Enabled = true;
+                    this.groupBoxStepOne.Enabled = true;
+                    this.groupBoxStepTwo.Enabled = true;
                     break;
                 default: break;
             }

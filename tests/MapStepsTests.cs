@@ -118,7 +118,7 @@ public class MapStepsTests
             Assert.Equal("small.csv", Find<Label>(form, "lbFileName").Text);
             Assert.Equal("File: small.csv\r\nMarkers: 2\r\nIndividuals: 4\r\nMissing scores: 37.5%", Find<TextBox>(form, "txtView").Text);
             Assert.True(Find<GroupBox>(form, "groupBoxStepThree").Enabled);
-            Assert.False(Find<GroupBox>(form, "groupBoxSteptFour").Enabled);
+            Assert.False(Find<GroupBox>(form, "groupBoxStepFour").Enabled);
         }
     }
 
@@ -165,7 +165,7 @@ public class MapStepsTests
             Assert.Equal(6, view.Split('\n').Last().Split(',').Length);
             Assert.Contains("loose", view.Split('\n').Last());
             Assert.Equal(20, Press(form, "btnDataGroup", "txtLODThres", "1000").Split(',').Length);
-            Assert.False(Find<GroupBox>(form, "groupBoxSteptFive").Enabled);
+            Assert.False(Find<GroupBox>(form, "groupBoxStepFive").Enabled);
         }
     }
 
@@ -190,7 +190,7 @@ public class MapStepsTests
                 Assert.EndsWith(map.Value.Length + " markers, " + map.Value.Last()[1] + " cM", map.Key);
             }
             Assert.Equal(3, Blocks(Press(form, "btnGroupProcess", "txtNbRun", "1", "txtCollectMaps", "1")).Count);
-            Assert.True(Find<GroupBox>(form, "groupBoxSteptFive").Enabled);
+            Assert.True(Find<GroupBox>(form, "groupBoxStepFive").Enabled);
         }
     }
 
@@ -222,7 +222,7 @@ public class MapStepsTests
             Assert.True(place == 0 && map[1][0] == "a8" || place == 8 && map[7][0] == "a8");
             Assert.InRange(Math.Abs(double.Parse(map[place][1]) - double.Parse(map[place == 0 ? 1 : 7][1])), 20, 70);
             Assert.EndsWith("Unmapped: free", view);
-            Assert.True(Find<GroupBox>(form, "groupBoxSteptSix").Enabled);
+            Assert.True(Find<GroupBox>(form, "groupBoxStepSix").Enabled);
         }
     }
 
