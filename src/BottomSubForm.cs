@@ -435,13 +435,10 @@ namespace WindowsFormsApplication1
         /// </summary>
         private void btnDataGroup_Click(object sender, EventArgs e)
         {
-            String strDistThres = this.txtDistThres.Text;
-            String strLODThres = this.txtLODThres.Text;
-            String strGroupNum = this.txtGroupNum.Text;
             float DistThres, LODThres; int groupNum;
             try
             {
-                DistThres = (float)Convert.ToDouble(strDistThres);
+                DistThres = (float)Convert.ToDouble(this.txtDistThres.Text);
             }
             catch (Exception ex)
             {
@@ -450,7 +447,7 @@ namespace WindowsFormsApplication1
             }
             try
             {
-                 LODThres = (float)Convert.ToDouble(strLODThres);
+                 LODThres = (float)Convert.ToDouble(this.txtLODThres.Text);
             }
             catch (Exception ex)
             {
@@ -461,7 +458,7 @@ namespace WindowsFormsApplication1
             {
                // Convert.ToInt32 rejects fractional text such as "2.5" and values outside Int32,
                // so the group count is always a whole number when it reaches DataGroup.
-               groupNum =  Convert.ToInt32(strGroupNum);
+               groupNum =  Convert.ToInt32(this.txtGroupNum.Text);
             }
             catch (Exception ex)
             {
@@ -479,12 +476,10 @@ namespace WindowsFormsApplication1
         /// </summary>
         private void btnGroupProcess_Click(object sender, EventArgs e)
         {
-             String strNbRun = this.txtNbRun.Text;
-            String strCollectMaps = this.txtCollectMaps.Text;
             float NbRun,  CollectMaps;
             try
             {
-                NbRun = (float)Convert.ToDouble(strNbRun);
+                NbRun = (float)Convert.ToDouble(this.txtNbRun.Text);
             }
             catch (Exception ex)
             {
@@ -493,7 +488,7 @@ namespace WindowsFormsApplication1
             }
             try
             {
-                CollectMaps = (float)Convert.ToDouble(strCollectMaps);
+                CollectMaps = (float)Convert.ToDouble(this.txtCollectMaps.Text);
             }
             catch (Exception ex)
             {
